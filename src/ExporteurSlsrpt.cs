@@ -92,6 +92,8 @@ namespace fenroLix.ExportationEDI
                     dateencours = key;
                     // The first brand seen for a key names the supplier in the SU and SE parties.
                     No_Marque = Convert.ToInt64(data[8]);
+                    // A new message names its store and day again.
+                    Identifiant_Magasin = "";
                     _UNH = new UNH(UNB.UNA);
                     _UNH.NumeroDeReferenceDuMessage = CalCulNoEdi(ContexteMetier);
                     _UNH.S009.IdentificationTypeDeMessage = Groupe;
@@ -154,8 +156,7 @@ namespace fenroLix.ExportationEDI
                 }
 
                 // Store and date segments are only written when the store or the day changes from
-                // the last row. These are not reset when a new message opens, so a new message can
-                // start without them if store and day stay the same.
+                // the last row, or when a new message opens.
                 if (Identifiant_Magasin != _DMagasin[No_Magasin].IdentificationDuMagasin || Precedent != string.Format("{0:yyyyMMdd}", Convert.ToDateTime(data[0])))
                 {
                     LOC LOC = new LOC(UNB.UNA);
