@@ -118,8 +118,8 @@ namespace fenroLix.ExportationEDI
 
                     DTM = new DTM(UNB.UNA);
                     DTM.C507.QualifiantDeLaDateOuHeureOuPeriode = "90";
-                    // Columns 9 and 10 here are the overall first and last sale dates; this query
-                    // has no sale detail id column.
+                    // Columns 9 and 10 here are the overall first and last sale dates; the sale
+                    // detail id comes last in this query.
                     DTM.C507.DateOuHeureOuPeriode = data[9].ToString();
                     DTM.C507.QualifiantDuFormatDeLaDateOuHeureOuPeriode = "102";
                     _UNH.WriteEDIs.Add(DTM);
@@ -234,8 +234,7 @@ namespace fenroLix.ExportationEDI
 
                 QTY QTY = new QTY(UNB.UNA);
                 QTY.C186.QualifiantDeQuantite = "153"; //Vente de marchandises
-                // Unlike the other exporter, the real signed quantity is sent here, for example -2
-                // for a return of two pieces.
+                // The real signed quantity is sent, for example -2 for a return of two pieces.
                 QTY.C186.Quantite = Qt.ToString();
                 QTY.C186.QualifiantDeLUniteDeMesure = "PCE";
                 _UNH.WriteEDIs.Add(QTY);
@@ -256,9 +255,10 @@ namespace fenroLix.ExportationEDI
         {
             StringBuilder sqlview = new StringBuilder();
 
-            // Same columns as the other query without the sale detail id, so the period dates move
-            // to columns 9 and 10.
-            sqlview.Append("SELECT d.date_vte, MAX(co.code) OVER (PARTITION BY d.no_detvte), d.pvt, d.taxe1, d.remise, d.pv, d.qt_vte, a.no_magasin, m.no_marque, to_char(min(d.date_vte) OVER (), 'YYYYMMDD'),  to_char(max(d.date_vte) OVER (), 'YYYYMMDD') ");
+            // Same columns as the other query with the sale detail id last, so the period dates move
+            // to columns 9 and 10. DISTINCT keeps one row per sale detail when its item has several
+            // barcodes.
+            sqlview.Append("SELECT DISTINCT d.date_vte, MAX(co.code) OVER (PARTITION BY d.no_detvte), d.pvt, d.taxe1, d.remise, d.pv, d.qt_vte, a.no_magasin, m.no_marque, to_char(min(d.date_vte) OVER (), 'YYYYMMDD'),  to_char(max(d.date_vte) OVER (), 'YYYYMMDD'), d.no_detvte ");
             sqlview.Append("FROM detvte AS d ");
             sqlview.Append("LEFT JOIN ligvte AS l USING(no_ligvte) ");
             sqlview.Append("LEFT JOIN entvte AS e USING(no_entvte) ");
@@ -280,9 +280,9 @@ namespace fenroLix.ExportationEDI
                 sqlview.AppendFormat("  AND d.date_vte >= '{1}' AND d.date_vte <= '{0}' AND d.qt_vte <> 0", StringSQL.FormatSQLDate(_Date), StringSQL.FormatSQLDate(_Date.AddDays(-_ParamExportEdi.CronArgsExportEDI.XJouDebut)));
             }
 
-            // Rows with the same supplier identification only come together within one date and
-            // store, so the message splits follow this order.
-            sqlview.Append(" ORDER BY d.date_vte, a.no_magasin, m.no_marque ");
+            // Sorted by brand first, so a brand's rows, and those of brands next to it with the
+            // same supplier identification, come together in one message.
+            sqlview.Append(" ORDER BY m.no_marque, d.date_vte, a.no_magasin ");
             return sqlview.ToString();
         }
     }

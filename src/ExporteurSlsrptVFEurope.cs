@@ -94,8 +94,7 @@ namespace fenroLix.ExportationEDI
                 long No_Magasin = Convert.ToInt64(data[7]);
 
                 // A new message starts only when the brand changes from the previous row. The
-                // query sorts by date first, so one brand can open several messages over the days
-                // of the window.
+                // query sorts by brand first, so each brand opens one message.
                 if (No_MarquePrecedent != Convert.ToInt64(data[8]))
                 {
                     No_MarquePrecedent = Convert.ToInt64(data[8]);
@@ -242,9 +241,8 @@ namespace fenroLix.ExportationEDI
 
                     QTY QTY = new QTY(UNB.UNA);
                     QTY.C186.QualifiantDeQuantite = "153"; //Vente de marchandises
-                    // Only the sign is sent: 1 for a sale and -1 for a return, whatever the real
-                    // quantity.
-                    QTY.C186.Quantite = (Qt / Math.Abs(Qt)).ToString();
+                    // The real signed quantity, as the prices above are per unit.
+                    QTY.C186.Quantite = Qt.ToString();
                     QTY.C186.QualifiantDeLUniteDeMesure = "PCE";
                     _UNH.WriteEDIs.Add(QTY);
 
@@ -264,8 +262,9 @@ namespace fenroLix.ExportationEDI
 
             // Columns by index: 0 date, 1 barcode, 2 total, 3 tax, 4 discount, 5 pv, 6 quantity, 7
             // store, 8 brand, 9 sale detail id, 10 and 11 first and last dates. Enregistrement
-            // reads them by these positions.
-            sqlview.Append("SELECT d.date_vte, MAX(co.code) OVER (PARTITION BY d.no_detvte), d.pvt, d.taxe1, d.remise, d.pv, d.qt_vte, a.no_magasin, m.no_marque, no_detvte, to_char(min(d.date_vte) OVER (), 'YYYYMMDD'),  to_char(max(d.date_vte) OVER (), 'YYYYMMDD') ");
+            // reads them by these positions. DISTINCT keeps one row per sale detail when its item
+            // has several barcodes.
+            sqlview.Append("SELECT DISTINCT d.date_vte, MAX(co.code) OVER (PARTITION BY d.no_detvte), d.pvt, d.taxe1, d.remise, d.pv, d.qt_vte, a.no_magasin, m.no_marque, no_detvte, to_char(min(d.date_vte) OVER (), 'YYYYMMDD'),  to_char(max(d.date_vte) OVER (), 'YYYYMMDD') ");
             sqlview.Append("FROM detvte AS d ");
             sqlview.Append("LEFT JOIN ligvte AS l USING(no_ligvte) ");
             sqlview.Append("LEFT JOIN entvte AS e USING(no_entvte) ");
@@ -293,9 +292,8 @@ namespace fenroLix.ExportationEDI
                 sqlview.AppendFormat("  AND d.date_vte >= '{1}' AND d.date_vte <= '{0}' AND d.qt_vte <> 0", StringSQL.FormatSQLDate(_Date), StringSQL.FormatSQLDate(_Date.AddDays(-_ParamExportEdi.CronArgsExportEDI.XJouDebut)));
             }
 
-            // The date, store, brand order decides how messages and store blocks split in
-            // Enregistrement.
-            sqlview.Append(" ORDER BY d.date_vte, a.no_magasin, m.no_marque ");
+            // The brand, date, store order decides how messages split in Enregistrement.
+            sqlview.Append(" ORDER BY m.no_marque, d.date_vte, a.no_magasin ");
             return sqlview.ToString();
         }
     }

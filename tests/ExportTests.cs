@@ -40,18 +40,20 @@ UNG+SLSRPT+3012345000010:14+5412345000013:14+261213:0930+2+UN+D:96A:EAN004'
             Vente(2, "2026-12-12", 1, 2, -30, -6, 36, -2);
             Vente(3, "2026-12-12", 1, 3, 30, 6, 36, 2);
             Vente(4, "2026-12-13", 2, 3, 12, 0, 12, 1);
+            Vente(5, "2026-12-13", 2, 1, 12, 0, 12, 1);
 
             string prix = "PRI+AAA:10.00:RTP'\nPRI+NTP:12.00:RTP'\nPRI+AAB:36.00:RTP'\nPRI+GRP:30.00:RTP'\n";
-            string magasin1 = "CUX+2:EUR:10'\nLOC+162+3012345000027::9'\nDTM+356:20261212:102'\n";
+            string magasin1 = "LOC+162+3012345000027::9'\nDTM+356:20261212:102'\n";
+            string magasin2 = "LOC+162+3012345000034::9'\nDTM+356:20261213:102'\nLIN+{0}++325000000000{1}:EN'\nPRI+AAA:10.00:RTP'\nPRI+NTP:12.00:RTP'\nPRI+AAB:12.00:RTP'\nPRI+GRP:10.00:RTP'\nQTY+153:1:PCE'\nNAD+X47+X47-2::ZZZ'\n";
             Assert.Equal(Interchange
-                + Entete("3", "", "5412345000013", "20261212", "20261213") + magasin1
+                + Entete("3", "", "5412345000013", "20261212", "20261213") + "CUX+2:EUR:10'\n" + magasin1
                 + "LIN+1++3250000000001:EN'\nRFF+PQ:FG?+1'\n" + prix + "QTY+153:2:PCE'\n"
-                + "LIN+2++3250000000002:EN'\nRFF+PQ:FG?+1'\n" + prix + "QTY+153:-2:PCE'\n"
-                + "UNT+26+3'\n"
-                + Entete("4", "", "5412345000020", "20261212", "20261213") + magasin1
-                + "LIN+3++3250000000003:EN'\nRFF+PQ:FG?+1'\n" + prix + "QTY+153:2:PCE'\n"
-                + "LOC+162+3012345000034::9'\nDTM+356:20261213:102'\n"
-                + "LIN+4++3250000000004:EN'\nPRI+AAA:10.00:RTP'\nPRI+NTP:12.00:RTP'\nPRI+AAB:12.00:RTP'\nPRI+GRP:10.00:RTP'\nQTY+153:1:PCE'\nNAD+X47+X47-2::ZZZ'\n"
+                + string.Format(magasin2, 2, 5) + magasin1
+                + "LIN+3++3250000000002:EN'\nRFF+PQ:FG?+1'\n" + prix + "QTY+153:-2:PCE'\n"
+                + "UNT+37+3'\n"
+                + Entete("4", "", "5412345000020", "20261212", "20261213") + "CUX+2:EUR:10'\n" + magasin1
+                + "LIN+4++3250000000003:EN'\nRFF+PQ:FG?+1'\n" + prix + "QTY+153:2:PCE'\n"
+                + string.Format(magasin2, 5, 4)
                 + "UNT+28+4'\nUNE+2+2'\nUNZ+1+1'",
                 string.Join("\n", Lancer("ExporteurSlsrpt", "--jours", "1")));
         }
@@ -61,16 +63,20 @@ UNG+SLSRPT+3012345000010:14+5412345000013:14+261213:0930+2+UN+D:96A:EAN004'
         {
             Vente(1, "2026-12-13", 1, 1, -30, -6, 36, -2);
             Vente(2, "2026-12-13", 1, 2, 12, 0, 12, 3);
+            Vente(3, "2026-12-12", 2, 2, 12, 0, 12, 1);
 
-            string ligne = "CTA+PD+00606'\nCUX+2:EUR:10'\nLOC+162+3012345000027::9'\nDTM+356:20261213:102'\n";
+            string tete = "CTA+PD+00606'\nCUX+2:EUR:10'\n";
+            string magasin1 = "LOC+162+3012345000027::9'\nDTM+356:20261213:102'\n";
             Assert.Equal(Interchange
-                + Entete("3", "+9", "5412345000013", "20261213", "20261213") + ligne
-                + "LIN+1++3250000000001:EN'\nRFF+PQ:1'\nMOA+203:-12.00'\nPRI+AAA:10.00:RTP'\nPRI+NTP:12.00:RTP'\nPRI+AAB:36.00:RTP'\nQTY+153:-1:PCE'\nNAD+X47+1236::ZZZ'\n"
+                + Entete("3", "+9", "5412345000013", "20261212", "20261213") + tete + magasin1
+                + "LIN+1++3250000000001:EN'\nRFF+PQ:1'\nMOA+203:-12.00'\nPRI+AAA:10.00:RTP'\nPRI+NTP:12.00:RTP'\nPRI+AAB:36.00:RTP'\nQTY+153:-2:PCE'\nNAD+X47+1236::ZZZ'\n"
                 + "UNT+21+3'\n"
-                + Entete("4", "+9", "5412345000013", "20261213", "20261213") + ligne
-                + "LIN+2++3250000000002:EN'\nRFF+PQ:2'\nMOA+203:4.00'\nPRI+AAA:3.33:RTP'\nPRI+NTP:4.00:RTP'\nPRI+AAB:12.00:RTP'\nQTY+153:1:PCE'\nNAD+X47+1236::ZZZ'\n"
-                + "UNT+21+4'\nUNE+2+2'\nUNZ+1+1'",
-                string.Join("\n", Lancer("ExporteurSlsrptVFEurope")));
+                + Entete("4", "+9", "5412345000013", "20261212", "20261213") + tete
+                + "LOC+162+3012345000034::9'\nDTM+356:20261212:102'\n"
+                + "LIN+2++3250000000003:EN'\nRFF+PQ:3'\nMOA+203:12.00'\nPRI+AAA:10.00:RTP'\nPRI+NTP:12.00:RTP'\nPRI+AAB:12.00:RTP'\nQTY+153:1:PCE'\nNAD+X47+1236::ZZZ'\n"
+                + magasin1 + "LIN+3++3250000000002:EN'\nRFF+PQ:2'\nMOA+203:4.00'\nPRI+AAA:3.33:RTP'\nPRI+NTP:4.00:RTP'\nPRI+AAB:12.00:RTP'\nQTY+153:3:PCE'\nNAD+X47+1236::ZZZ'\n"
+                + "UNT+31+4'\nUNE+2+2'\nUNZ+1+1'",
+                string.Join("\n", Lancer("ExporteurSlsrptVFEurope", "--jours", "1")));
         }
 
         [Theory]
@@ -88,7 +94,8 @@ UNG+SLSRPT+3012345000010:14+5412345000013:14+261213:0930+2+UN+D:96A:EAN004'
                 Vente(no, "2026-12-12", 1, 1, 12, 0, 12, 1);
             }
             Executer(@"UPDATE modele SET quarantaine = 1 WHERE no_modele = 6; UPDATE critmod SET quarantaine = 1 WHERE no_critmod = 7;
-                UPDATE entvte SET caisse = -1 WHERE no_entvte = 8; UPDATE code SET type = 2 WHERE no_code = 9");
+                UPDATE entvte SET caisse = -1 WHERE no_entvte = 8; UPDATE code SET type = 2 WHERE no_code = 9;
+                INSERT INTO code VALUES (11, '3250000000000', 1); INSERT INTO critcode VALUES (1, 1, 11)");
             Vente(10, "2026-11-01", 1, 1, 12, 0, 12, 1, "2026-12-13 10:00");
 
             Assert.Equal(new[] { "3250000000001", "3250000000002" }, Codes(Lancer(Exportateur, "--jours", "2")));
