@@ -44,16 +44,16 @@ UNG+SLSRPT+3012345000010:14+5412345000013:14+261213:0930+2+UN+D:96A:EAN004'
 
             string prix = "PRI+AAA:10.00:RTP'\nPRI+NTP:12.00:RTP'\nPRI+AAB:36.00:RTP'\nPRI+GRP:30.00:RTP'\n";
             string magasin1 = "LOC+162+3012345000027::9'\nDTM+356:20261212:102'\n";
-            string magasin2 = "LOC+162+3012345000034::9'\nDTM+356:20261213:102'\nLIN+{0}++325000000000{1}:EN'\nPRI+AAA:10.00:RTP'\nPRI+NTP:12.00:RTP'\nPRI+AAB:12.00:RTP'\nPRI+GRP:10.00:RTP'\nQTY+153:1:PCE'\nNAD+X47+X47-2::ZZZ'\n";
+            string ligneMagasin2 = "LOC+162+3012345000034::9'\nDTM+356:20261213:102'\nLIN+{0}++325000000000{1}:EN'\nPRI+AAA:10.00:RTP'\nPRI+NTP:12.00:RTP'\nPRI+AAB:12.00:RTP'\nPRI+GRP:10.00:RTP'\nQTY+153:1:PCE'\nNAD+X47+X47-2::ZZZ'\n";
             Assert.Equal(Interchange
                 + Entete("3", "", "5412345000013", "20261212", "20261213") + "CUX+2:EUR:10'\n" + magasin1
                 + "LIN+1++3250000000001:EN'\nRFF+PQ:FG?+1'\n" + prix + "QTY+153:2:PCE'\n"
-                + string.Format(magasin2, 2, 5) + magasin1
+                + string.Format(ligneMagasin2, 2, 5) + magasin1
                 + "LIN+3++3250000000002:EN'\nRFF+PQ:FG?+1'\n" + prix + "QTY+153:-2:PCE'\n"
                 + "UNT+37+3'\n"
                 + Entete("4", "", "5412345000020", "20261212", "20261213") + "CUX+2:EUR:10'\n" + magasin1
                 + "LIN+4++3250000000003:EN'\nRFF+PQ:FG?+1'\n" + prix + "QTY+153:2:PCE'\n"
-                + string.Format(magasin2, 5, 4)
+                + string.Format(ligneMagasin2, 5, 4)
                 + "UNT+28+4'\nUNE+2+2'\nUNZ+1+1'",
                 string.Join("\n", Lancer("ExporteurSlsrpt", "--jours", "1")));
         }
