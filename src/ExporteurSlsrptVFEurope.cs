@@ -157,7 +157,7 @@ namespace fenroLix.ExportationEDI
 
                     CTA CTA = new CTA(UNB.UNA);
                     CTA.FonctionDuCorrespondant = "PD";
-                    CTA.C056.IdentificationDuDerviceOuDuDollaborateur = "00606";
+                    CTA.C056.IdentificationDuServiceOuDuCollaborateur = "00606";
                     _UNH.WriteEDIs.Add(CTA);
 
                     CUX CUX = new CUX(UNB.UNA);

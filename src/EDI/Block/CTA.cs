@@ -12,13 +12,13 @@ namespace fenroLix.EDI.Block
 
         protected override object[] Elements()
         {
-            return new object[] { FonctionDuCorrespondant, new[] { C056.IdentificationDuDerviceOuDuDollaborateur } };
+            return new object[] { FonctionDuCorrespondant, new[] { C056.IdentificationDuServiceOuDuCollaborateur } };
         }
     }
 
     /// <summary>C056, the department or employee of the contact.</summary>
     class C056
     {
-        public string IdentificationDuDerviceOuDuDollaborateur;
+        public string IdentificationDuServiceOuDuCollaborateur;
     }
 }
