@@ -29,10 +29,10 @@ namespace fenroLix.ExportationEDI
         {
             // The group is built when the base class raises the UNB event, before any record is
             // written.
-            EvUNB += ExportateurInvrpt_EvUNB;
+            EvUNB += ExporteurSlsrpt_EvUNB;
         }
 
-        private void ExportateurInvrpt_EvUNB(object sender, ExportateurEDI.UNBEventArgs e)
+        private void ExporteurSlsrpt_EvUNB(object sender, ExportateurEDI.UNBEventArgs e)
         {
             _UNG = new UNG(e.UNB.UNA)
             {

@@ -29,10 +29,10 @@ namespace fenroLix.ExportationEDI
         {
             // The functional group is only built when the base class raises the UNB event, so
             // Enregistrement relies on this handler having run first.
-            EvUNB += ExportateurInvrpt_EvUNB;
+            EvUNB += ExporteurSlsrptVFEurope_EvUNB;
         }
 
-        private void ExportateurInvrpt_EvUNB(object sender, ExportateurEDI.UNBEventArgs e)
+        private void ExporteurSlsrptVFEurope_EvUNB(object sender, ExportateurEDI.UNBEventArgs e)
         {
             // Opens one functional group per interchange; every brand message written later is
             // added to this group.
