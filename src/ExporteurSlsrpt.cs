@@ -71,7 +71,7 @@ namespace fenroLix.ExportationEDI
             string Identifiant_Magasin = "";
             // This starting value only has to differ from any real supplier identification, so the
             // first row opens a message.
-            string dateencours = "-%ù^^plmklsdghrezheahaegdfsfdsdfzr  q   dqsdqftt";
+            string IdentificationEnCours = "-%ù^^plmklsdghrezheahaegdfsfdsdfzr  q   dqsdqftt";
 
             foreach (object[] data in ListDonnee)
             {
@@ -87,9 +87,9 @@ namespace fenroLix.ExportationEDI
                 // number, so brands sharing one identification fall in one message when their rows
                 // are next to each other.
                 string key = _DMarque[Convert.ToInt64(data[8])].IdentificationDuFournisseur;
-                if (dateencours != key)
+                if (IdentificationEnCours != key)
                 {
-                    dateencours = key;
+                    IdentificationEnCours = key;
                     // The first brand seen for a key names the supplier in the SU and SE parties.
                     No_Marque = Convert.ToInt64(data[8]);
                     // A new message names its store and day again.
