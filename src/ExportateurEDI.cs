@@ -47,7 +47,7 @@ namespace fenroLix.ExportationEDI
         public abstract string NameFile(params object[] infos);
 
         /// <summary>The next EDI reference number, a new one at each call, and across runs.</summary>
-        protected string CalCulNoEdi(ContexteMetier ContexteMetier)
+        protected string CalculNoEdi(ContexteMetier ContexteMetier)
         {
             return Lire(ContexteMetier, "SELECT nextval('no_edi')")[0][0].ToString();
         }
@@ -80,7 +80,7 @@ namespace fenroLix.ExportationEDI
             UNB.S003.QualifiantDuCodeDIdentificationApplication = "14";
             UNB.S004.DateDePreparation = string.Format("{0:yyMMdd}", _Date);
             UNB.S004.HeureDePreparation = string.Format("{0:HHmm}", _Date);
-            UNB.ReferenceDeControleDeLInterchange = CalCulNoEdi(ContexteMetier);
+            UNB.ReferenceDeControleDeLInterchange = CalculNoEdi(ContexteMetier);
             List<UNB> UNBs = new List<UNB> { UNB };
             EvUNB?.Invoke(this, new UNBEventArgs { UNB = UNB });
             Enregistrement(ContexteMetier, UNB, UNBs, ListDonnee);

@@ -47,7 +47,7 @@ namespace fenroLix.ExportationEDI
             _UNG.S004.DateDePreparation = string.Format("{0:yyMMdd}", _Date);
             _UNG.S004.HeureDePreparation = string.Format("{0:HHmm}", _Date);
 
-            _UNG.NumDeReferenceDuGroupeFonctionnel = CalCulNoEdi(_ParamExportEdi.ContexteMetier);
+            _UNG.NumDeReferenceDuGroupeFonctionnel = CalculNoEdi(_ParamExportEdi.ContexteMetier);
             _UNG.AgenceDeControle = "UN";
 
             _UNG.S008.NumeroDeLaVersionDuMessage = "D";
@@ -95,7 +95,7 @@ namespace fenroLix.ExportationEDI
                     // A new message names its store and day again.
                     Identifiant_Magasin = "";
                     _UNH = new UNH(UNB.UNA);
-                    _UNH.NumeroDeReferenceDuMessage = CalCulNoEdi(ContexteMetier);
+                    _UNH.NumeroDeReferenceDuMessage = CalculNoEdi(ContexteMetier);
                     _UNH.S009.IdentificationTypeDeMessage = Groupe;
                     _UNH.S009.NumeroDeLaVersionDuMessage = "D";
                     _UNH.S009.NumeroDEdition = "96A";
