@@ -277,7 +277,7 @@ namespace fenroLix.ExportationEDI
             // The test co.type = barcode cancels the LEFT JOIN on code, so sales of items without
             // a barcode are left out.
             sqlview.AppendFormat("WHERE e.caisse >= 0 and m.quarantaine = 0 AND c.quarantaine = 0 AND d.no_critmod IS NOT NULL  and co.type = {3}  AND a.no_magasin IN({0}) AND lfm.no_fournisseur = '{1}' AND m.no_marque  IN({2})",
-                StringSQL.GenerationIN(_Magasin), Convert.ToString((object)_ParamExportEdi.CronArgsExportEDI.No_Fournisseur).Replace("'", "''"), StringSQL.GenerationIN(_Marque), (int)CodeType.CodeBarre);
+                StringSQL.GenerationIN(_Magasin), Convert.ToString(_ParamExportEdi.CronArgsExportEDI.No_Fournisseur).Replace("'", "''"), StringSQL.GenerationIN(_Marque), (int)CodeType.CodeBarre);
 
             if (_ParamExportEdi.CronArgsExportEDI.OneInsert)
             {
